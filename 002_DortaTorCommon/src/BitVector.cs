@@ -324,6 +324,24 @@ namespace DortaTor.Common {
 		}
 
 		/// <summary>
+		/// Gets a new byte-long BitVector holding 1.
+		/// </summary>
+		public static BitVector ONE {
+			get {
+				return new BitVector(_BYTE_BIT_LENGTH, 1);
+			}
+		}
+
+		/// <summary>
+		/// Gets a new byte-long BitVector holding 0.
+		/// </summary>
+		public static BitVector ZERO {
+			get {
+				return new BitVector(_BYTE_BIT_LENGTH);
+			}
+		}
+
+		/// <summary>
 		/// Gets the count of bits in the BitVector.
 		/// </summary>
 		public Int32 Length {

@@ -46,7 +46,7 @@ namespace DortaTor.Dds.Hardware
       /// </summary>
       public UsbSpeed Speed
       {
-         get { return UsbSpeed.HIGH; }
+         get { return UsbSpeed.HiSpeed; }
       }
       #endregion IUsbHardware protocol
 

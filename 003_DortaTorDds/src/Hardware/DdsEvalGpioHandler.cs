@@ -20,12 +20,12 @@ namespace DortaTor.Dds.Hardware
          _evalBoard = evalBoard;
 
          // The fourth and fifth arguments are the port's initial values and its direction bits.
-         PortList.Add(new CompositePort("A", "Port A", 8, 0x00, BitVector.ONE<<1, new BitVector(0x7f)));
+         PortList.Add(new CompositePort("A", "Port A", 8, 0x00, BitVector.ONE<<1, new BitVector(8, 0x7f)));
 
-         PortList.Add(new CompositePort("B", "Port B", 8, 0x01, BitVector.ZERO, new BitVector(0xff)));
+         PortList.Add(new CompositePort("B", "Port B", 8, 0x01, BitVector.ZERO, new BitVector(8, 0xff)));
          PortList.Add(new CompositePort("C", "Port C", 8, 0x02, BitVector.ZERO, BitVector.ZERO));
-         PortList.Add(new CompositePort("D", "Port D", 8, 0x03, BitVector.ONE<<2, new BitVector(0xff)));
-         PortList.Add(new CompositePort("E", "Port E", 8, 0x04, new BitVector(0x7f), new BitVector(0x7f)));
+         PortList.Add(new CompositePort("D", "Port D", 8, 0x03, BitVector.ONE<<2, new BitVector(8, 0xff)));
+         PortList.Add(new CompositePort("E", "Port E", 8, 0x04, new BitVector(8, 0x7f), new BitVector(8, 0x7f)));
 
          // Each port's direction is read back, and it is only reprogrammed when the hardware
          // differs from the wanted value; then the data is written and both are read again.

@@ -17,12 +17,12 @@ namespace DortaTor.Dds.Hardware
       {
          // The wire mode is taken from Connection at call time, so a change applies to the next
          // transfer.
-         return RaldarenDdsEval.SpiRead( _evalBoard.Handle, writeData, readLength, (Connection == SpiConnection.FOUR_WIRE) );
+         return RaldarenDdsEval.SpiRead( _evalBoard.Handle, writeData, readLength, (Connection == SpiConnection.FourWire) );
       }
 
       public override void Write( byte[] writeData )
       {
-         RaldarenDdsEval.SpiWrite( _evalBoard.Handle, writeData, (Connection == SpiConnection.FOUR_WIRE) );
+         RaldarenDdsEval.SpiWrite( _evalBoard.Handle, writeData, (Connection == SpiConnection.FourWire) );
       }
 
       private DdsEvalBoard _evalBoard;

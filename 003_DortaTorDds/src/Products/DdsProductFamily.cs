@@ -17,7 +17,7 @@ namespace DortaTor.Dds.Products
       /// DdsProductInfo per DdsProductInfo element.
       /// </summary>
       public DdsProductFamily()
-         : base( new ProductFamilyInfo( "DDS", "Direct Digital Synthesis", "" ) )
+         : base( new ProductFamilyInfo( "DDS", "Direct Digital Synthesis", "", null ) )
       {
          Assembly assembly = Assembly.GetAssembly( typeof( DdsProductFamily ) );
          // The resource name is resolved relative to the namespace of DdsProductFamily, so the XML

@@ -6,7 +6,7 @@ using DortaTor.Common;
 using DortaTor.Hardware.Ports;
 
 namespace DortaTor.Hardware.Protocols.Gpio {
-  public class GpioProtocol : IPortProtocol {
+  public class GpioProtocol : IPortProtocol, IPortController {
 
     private IHardwareInfo _hardwareInfo;
 

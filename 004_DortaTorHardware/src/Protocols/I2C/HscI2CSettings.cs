@@ -44,7 +44,7 @@ namespace DortaTor.Hardware.Protocols.I2C {
     public I2CSpeed I2CSpeed {
       get { return _I2C_Speed; }
       set {
-        if (value == I2CSpeed.FULL_SPEED || value == I2CSpeed.HIGH_SPEED) {
+        if (value == I2CSpeed.LOW_SPEED || value == I2CSpeed.HIGH_SPEED) {
           _I2C_Speed = value;
           OnPropertyChanged(new PropertyChangedEventArgs("I2CSpeed"));
         } else {

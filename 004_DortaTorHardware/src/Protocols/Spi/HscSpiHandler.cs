@@ -45,7 +45,7 @@ namespace DortaTor.Hardware.Protocols.Spi {
     }
 
     public virtual bool SupportsConnection(SpiConnection connection) {
-      return ((connection == SpiConnection.TwoWire) ||
+      return ((connection == SpiConnection.ThreeWire) ||
         (connection == SpiConnection.FourWire));
     }
 
