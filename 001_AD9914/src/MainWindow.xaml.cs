@@ -78,7 +78,7 @@ namespace AD9914
         private IEnumerable<string> _DialogRequest(FileDialogArgs args)
         {
             FileDialog request;
-            if (args.Purpose == ImportExport.Import)
+            if (args.Purpose == FileDialogPurpose.Open)
                 request = new OpenFileDialog();
             else
                 request = new SaveFileDialog();

@@ -35,8 +35,6 @@ namespace AD9914.Models
             _dacCalibration.DataChanged += (o, e) => this.NotifyPropertyChanged("DacCalibration");
             _digClkPol.DataChanged += (o, e) => this.NotifyPropertyChanged("DigClkPol");
             _ddsClkPol.DataChanged += (o, e) => this.NotifyPropertyChanged("DdsClkPol");
-            // DecBandgapTrim has a notification and a value list, yet no property of that name is
-            // shown in this class.
             _decBandgapTrim.DataChanged += (o, e) => this.NotifyPropertyChanged("DecBandgapTrim");
 
             // Eight trim settings, 0 to 7, consistent with a three-bit field.
@@ -104,6 +102,18 @@ namespace AD9914.Models
             set
             {
                 _ddsClkPol.Data = value;
+            }
+        }
+
+        public int DecBandgapTrim
+        {
+            get
+            {
+                return (int) _decBandgapTrim.Data;
+            }
+            set
+            {
+                _decBandgapTrim.Data = value;
             }
         }
 

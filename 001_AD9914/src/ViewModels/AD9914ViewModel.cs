@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using AD9914.Commands;
 using AD9914.Messages;
-using AD9914.Interfaces;
 using AD9914.Registers;
 using AD9914.Models;
 

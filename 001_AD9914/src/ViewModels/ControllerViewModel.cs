@@ -206,7 +206,7 @@ namespace AD9914.ViewModels
 
         public bool IsPowerDownAsserted
         {
-            get { return _powerDown.Data; }
+            get { return (bool)_powerDown.Data; }
             set
             {
                 _powerDown.Data = value;

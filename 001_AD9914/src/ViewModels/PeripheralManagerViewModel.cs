@@ -19,7 +19,7 @@ namespace AD9914.ViewModels
         private ICommand _refreshCommand;
 
         public PeripheralManagerViewModel(PeripheralManager manager)
-            : base("Hardware Manager")
+            : base("Hardware Manager", "")
         {
             _manager = manager;
             _connectedPeripherals = new ObservableCollection<PeripheralViewModel>();

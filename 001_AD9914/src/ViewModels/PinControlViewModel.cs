@@ -4,7 +4,6 @@ using AD9914.Models;
 using DortaTor.Common;
 using DortaTor.Common.BitFields;
 using DortaTor.Common.DataFields;
-using DortaTor.Common.Numerics;
 using DortaTor.Hardware.Peripheral;
 using DortaTor.Hardware.Ports;
 
