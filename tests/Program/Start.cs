@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using AD9914.Dialogs;
+using AD9914.ViewModels;
+
+using DortaTor.Common;
+using DortaTor.Dds.Hardware;
+using DortaTor.Dds.Products;
+using DortaTor.Hardware.Protocols.Spi;
+using DortaTor.Hardware.Registers;
+
+namespace AD9914.Tests.Program
+{
+    /// <summary>
+    /// Starts the program's view models as MainWindow does, with a file dialog that answers with
+    /// the test's own files.
+    /// </summary>
+    internal static class Start
+    {
+        public static MainWindowViewModel Program(params string[] dialogAnswer)
+        {
+            return new MainWindowViewModel(new FileDialogMediator(args => dialogAnswer));
+        }
+
+        /// <summary>
+        /// Writes a register straight into the board, through the product's own SPI protocol.
+        /// </summary>
+        public static void WriteBoardRegister(int address, uint value)
+        {
+            DdsSpiProtocol spi = new DdsProductFamily().CreateProduct("AD9914").Protocols.OfType<DdsSpiProtocol>().Single();
+            spi.AttachHandler(Board.BoardTests.FindBoard().HandlerFactory);
+            spi.CreateRegisterController().Write(new SimpleRegister(address, new BitVector(32, value)));
+        }
+
+        public static uint ReadBoardRegister(int address)
+        {
+            DdsSpiProtocol spi = new DdsProductFamily().CreateProduct("AD9914").Protocols.OfType<DdsSpiProtocol>().Single();
+            spi.AttachHandler(Board.BoardTests.FindBoard().HandlerFactory);
+            return (uint)spi.CreateRegisterController().Read(new SimpleRegister(address, new BitVector(32)));
+        }
+    }
+}
