@@ -10,7 +10,7 @@ namespace AD9914.Registers
     /// Keeps its own copy of a composite register's bits, so the value held for the device can
     /// differ from the software value until it is asserted.
     /// </summary>
-    public class HardwareRegister : IRegister
+    public class HardwareRegister : IRegister, IBitField
     {
         private BitVector _data;
 

@@ -118,7 +118,7 @@ namespace AD9914.ViewModels
         private BitVector _Convert(string bvString)
         {
             // Spaces are stripped so grouped text parses the same as ungrouped text.
-            return BitVector.Parse(bvString.Replace(" ", ""));
+            return BitVector.Parse(bvString.Replace(" ", ""), NumberBase);
         }
     }
 }
