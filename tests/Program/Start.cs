@@ -18,7 +18,22 @@ namespace AD9914.Tests.Program
     /// </summary>
     internal static class Start
     {
+        /// <summary>
+        /// Starts on a board whose registers are all zero.
+        /// </summary>
         public static MainWindowViewModel Program(params string[] dialogAnswer)
+        {
+            for (int address = 0; address <= 0x1B; address++)
+            {
+                WriteBoardRegister(address, 0);
+            }
+            return Started(dialogAnswer);
+        }
+
+        /// <summary>
+        /// Starts on the board as it is.
+        /// </summary>
+        public static MainWindowViewModel Started(params string[] dialogAnswer)
         {
             return new MainWindowViewModel(new FileDialogMediator(args => dialogAnswer));
         }

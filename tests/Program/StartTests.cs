@@ -26,7 +26,7 @@ namespace AD9914.Tests.Program
             Start.WriteBoardRegister(0x1B, 0);
             Start.WriteBoardRegister(0x0B, 0x01020304);
 
-            MainWindowViewModel program = Start.Program();
+            MainWindowViewModel program = Start.Started();
             Assert.NotNull(program.AD9914.SpiProtocol.Handler);
             Assert.Equal(5, program.AD9914.GpioProtocol.Ports.Count());
             Assert.Equal(0x01020304, (int)SoftwareRegister(program, 0x0B).Data);
@@ -40,7 +40,7 @@ namespace AD9914.Tests.Program
             Start.WriteBoardRegister(0x1B, 0x40000000);
             try
             {
-                MainWindowViewModel program = Start.Program();
+                MainWindowViewModel program = Start.Started();
                 Assert.Equal("AD9914 Evaluation Software", program.Title);
                 Assert.Equal(3500d, program.AD9914.SystemClockModel.ExternalClock);
                 Assert.Equal(3500d, program.AD9914.SystemClockModel.SystemClock);
