@@ -43,16 +43,19 @@ namespace AD9914.Tests.Program
         /// </summary>
         public static void WriteBoardRegister(int address, uint value)
         {
-            DdsSpiProtocol spi = new DdsProductFamily().CreateProduct("AD9914").Protocols.OfType<DdsSpiProtocol>().Single();
-            spi.AttachHandler(Board.BoardTests.FindBoard().HandlerFactory);
-            spi.CreateRegisterController().Write(new SimpleRegister(address, new BitVector(32, value)));
+            BoardRegisters().Write(new SimpleRegister(address, new BitVector(32, value)));
         }
 
         public static uint ReadBoardRegister(int address)
         {
+            return (uint)BoardRegisters().Read(new SimpleRegister(address, new BitVector(32)));
+        }
+
+        private static IRegisterController BoardRegisters()
+        {
             DdsSpiProtocol spi = new DdsProductFamily().CreateProduct("AD9914").Protocols.OfType<DdsSpiProtocol>().Single();
             spi.AttachHandler(Board.BoardTests.FindBoard().HandlerFactory);
-            return (uint)spi.CreateRegisterController().Read(new SimpleRegister(address, new BitVector(32)));
+            return spi.CreateRegisterController();
         }
     }
 }

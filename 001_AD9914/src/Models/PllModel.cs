@@ -20,11 +20,12 @@ namespace AD9914.Models
         private IBitField _isLockDetectEnabled;
         private IBitField _multiplier;
         private bool _isLockDetect;
+        private ControllerViewModel _controller;
 
         public PllModel(MemoryMap memoryMap, ControllerViewModel controller)
             : base("PLL", "Controls the PLL.")
         {
-            Controller = controller;
+            _controller = controller;
             _isPllEnabled = memoryMap.BitGroupDict["pll_enable"];
             _isLockDetectEnabled = memoryMap.BitGroupDict["lock_detect_enable"];
             _multiplier = memoryMap.BitGroupDict["pll_feedback_div"];
@@ -33,8 +34,6 @@ namespace AD9914.Models
             _isLockDetectEnabled.DataChanged += (o, e) => NotifyPropertyChanged("IsLockDetectEnabled");
             _multiplier.DataChanged += (o, e) => NotifyPropertyChanged("Multiplier");
         }
-
-        public ControllerViewModel Controller { get; private set; }
 
         public bool IsPllEnabled
         {
@@ -69,7 +68,7 @@ namespace AD9914.Models
         /// </summary>
         public void ReadPLLLockDetect()
         {
-            BitVector status = Controller.Read(new SimpleRegister(_STATUS_ADDRESS, new BitVector(32)));
+            BitVector status = _controller.Read(new SimpleRegister(_STATUS_ADDRESS, new BitVector(32)));
             IsLockDetect = (bool)status[_LOCK_BIT];
         }
     }

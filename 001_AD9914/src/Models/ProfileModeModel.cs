@@ -24,12 +24,14 @@ namespace AD9914.Models
         private PhaseModel[] _phases;
         private AmplitudeModel[] _amplitudes;
         private SystemClockModel _systemClockModel;
+        private DigitalRampModel _digitalRamp;
+        private ModulusModel _modulus;
 
         public ProfileModeModel(MemoryMap memoryMap, Dictionary<string, PinGroup> pinGroups, DigitalRampModel digitalRamp, ModulusModel modulus)
             : base("Single Tone Profiles", "")
         {
-            DigitalRampModel = digitalRamp;
-            ModulusModel = modulus;
+            _digitalRamp = digitalRamp;
+            _modulus = modulus;
             _profileSelect = pinGroups["PS"];
 
             IEnumerable<int> profiles = Enumerable.Range(0, _PROFILE_COUNT);
@@ -38,14 +40,10 @@ namespace AD9914.Models
             _amplitudes = profiles.Select(p => new AmplitudeModel(memoryMap.BitGroupDict[String.Format("profile_{0}_amp", p)], "", 12, 0)).ToArray();
 
             _profileSelect.DataChanged += (o, e) => _NotifyProfileChanged();
-            DigitalRampModel.IsDrgEnabledChanged += (o, e) => _NotifyInForceChanged();
-            DigitalRampModel.DrgModeChanged += (o, e) => _NotifyInForceChanged();
-            ModulusModel.IsEnabledChanged += (o, e) => _NotifyInForceChanged();
+            _digitalRamp.IsDrgEnabledChanged += (o, e) => _NotifyInForceChanged();
+            _digitalRamp.DrgModeChanged += (o, e) => _NotifyInForceChanged();
+            _modulus.IsEnabledChanged += (o, e) => _NotifyInForceChanged();
         }
-
-        public DigitalRampModel DigitalRampModel { get; private set; }
-
-        public ModulusModel ModulusModel { get; private set; }
 
         public SystemClockModel SystemClockModel
         {
@@ -88,7 +86,7 @@ namespace AD9914.Models
 
         public bool IsFrequencyInForce
         {
-            get { return !_IsRampDestination(RampMode.FREQUENCY) && !ModulusModel.IsEnabled; }
+            get { return !_IsRampDestination(RampMode.FREQUENCY) && !_modulus.IsEnabled; }
         }
 
         public bool IsPhaseInForce
@@ -107,8 +105,8 @@ namespace AD9914.Models
         /// </summary>
         private bool _IsRampDestination(RampMode mode)
         {
-            RampMode destination = (RampMode)Math.Min(DigitalRampModel.DrgMode, (int)RampMode.AMPLITUDE);
-            return DigitalRampModel.IsDrgEnabled && (destination == mode);
+            RampMode destination = (RampMode)Math.Min(_digitalRamp.DrgMode, (int)RampMode.AMPLITUDE);
+            return _digitalRamp.IsDrgEnabled && (destination == mode);
         }
 
         private void _NotifyProfileChanged()

@@ -17,18 +17,17 @@ namespace AD9914.Models
         private double _externalClock;
         private double _systemClock;
         private PllModel _pllModel;
+        private ControllerViewModel _controller;
 
         public SystemClockModel(MemoryMap memoryMap, ControllerViewModel controller)
             : base("System Clock", "")
         {
-            Controller = controller;
+            _controller = controller;
             _externalClock = _DEFAULT_EXTERNAL_CLOCK;
             _systemClock = _externalClock;
         }
 
         public event EventHandler SystemClockChanged;
-
-        public ControllerViewModel Controller { get; private set; }
 
         public PllModel PllModel
         {
@@ -92,7 +91,7 @@ namespace AD9914.Models
                 _systemClock = systemClock;
                 NotifyPropertyChanged("SystemClock");
                 OnSystemClockChanged(new EventArgs());
-                Controller.IsSystemClockChanged = true;
+                _controller.IsSystemClockChanged = true;
             }
         }
     }
