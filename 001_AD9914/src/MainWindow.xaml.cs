@@ -28,9 +28,10 @@ namespace AD9914
             if(Process.GetProcessesByName(_pgm_name).Length > 1)
             {
                 MessageBox.Show("An instance of AD9914/15 Evaluation Software is already running!", "Warning!");
-                // Close does not return early, so construction still runs to the end before the
-                // window closes.
+                // Closing here leaves the window unshown and, as the last window, ends the
+                // application; returning keeps this copy away from the board.
                 Close();
+                return;
             }
             
             InitializeComponent();

@@ -124,6 +124,14 @@ namespace AD9914.Tests.Program
             modulus.ModLimit.Data = "0000000A";
             Assert.Equal(10ul, modulus.N);
             Assert.Equal(4ul, modulus.M);
+
+            // Large M and N still give the exact remainder step.
+            chip.SystemClockModel.ExternalClock = 2500;
+            modulus.OutputFrequency = 987.654321;
+            Assert.Equal(987654321ul, modulus.M);
+            Assert.Equal(2500000000ul, modulus.N);
+            Assert.Equal("6522C3F3", modulus.BaseFtw.Data.Replace(" ", ""));
+            Assert.Equal("3882A500", modulus.ModStep.Data.Replace(" ", ""));
         }
 
         [Fact]

@@ -61,9 +61,12 @@ namespace AD9914.Tests.Program
             Assert.True(requested);
 
             PeripheralManagerViewModel manager = program.PeripheralManager;
+            bool selectionShown = false;
+            manager.PropertyChanged += (o, e) => selectionShown |= e.PropertyName == "SelectedPeripheral";
             manager.RefreshCommand.Execute(null);
             PeripheralViewModel board = manager.ConnectedPeripherals.Single();
             Assert.Same(board, manager.SelectedPeripheral);
+            Assert.True(selectionShown);
             Assert.Equal("SIM-0", board.Instance);
 
             // Cancel keeps the board in use.

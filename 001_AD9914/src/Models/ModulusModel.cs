@@ -257,9 +257,8 @@ namespace AD9914.Models
 
             try
             {
-                // With N = 0 the double division gives infinity or NaN, and the cast yields an
-                // unspecified value rather than an exception.
-                ftw = (ulong)Math.Truncate((double)_m * (double)_BIT_SCALE / (double)_n);
+                // Whole-number arithmetic keeps large M and N exact; N = 0 throws and leaves 0.
+                ftw = (ulong)(((UInt128)_m << 32) / _n);
             }
             catch (Exception)
             {
@@ -275,7 +274,7 @@ namespace AD9914.Models
 
             try
             {
-                modStep = (ulong)Math.Truncate((double)_m * (double)_BIT_SCALE - (double)ftw * (double)_n);
+                modStep = (ulong)(((UInt128)_m << 32) % _n);
             }
             catch (Exception)
             {
@@ -396,6 +395,11 @@ namespace AD9914.Models
                 int decFout = _GetDecimalPosition(fout);
                 int decFclk = _GetDecimalPosition(fclk);
                 double decNorm = Math.Pow(10, Math.Max(decFout, decFclk));
+                // Fewer places where the scaled frequencies would pass the ulong range.
+                while (decNorm > 1 && Math.Max(fout, fclk) * decNorm >= ulong.MaxValue)
+                {
+                    decNorm /= 10;
+                }
 
                 m = (ulong)Math.Round((fout * decNorm), MidpointRounding.AwayFromZero);
                 n = (ulong)Math.Round((fclk * decNorm), MidpointRounding.AwayFromZero);

@@ -252,10 +252,19 @@ namespace AD9914.ViewModels
                     // load is not offered again as the default.
                     _lastFileName = fileName;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    // Registers read before the fault keep their new values, so the user is told.
+                    _ShowLoadError(e);
                 }
             }
+        }
+        private void _ShowLoadError(Exception e)
+        {
+            Messages.Messenger.DefaultMessenger.ShowMessageBox(new Messages.MessageBoxParameters(
+                "The settings file could not be loaded completely: " + e.Message,
+                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error,
+                System.Windows.MessageBoxResult.OK, System.Windows.MessageBoxOptions.None));
         }
         /// <summary>
         /// Writes a Settings root holding a Registers list plus an ExternalClock attribute, which

@@ -62,8 +62,8 @@ namespace AD9914.ViewModels
         }
 
         /// <summary>
-        /// After a refresh the first peripheral is selected. The setter is bypassed, so no
-        /// SelectedPeripheral change notification is raised here.
+        /// After a refresh the first peripheral is selected, through the setter, so the view
+        /// shows the selection that validating would commit.
         /// </summary>
         public void Refresh()
         {
@@ -76,11 +76,11 @@ namespace AD9914.ViewModels
 
             if (_connectedPeripherals.Count > 0)
             {
-                _selectedPerpiheral = _connectedPeripherals[0];
+                SelectedPeripheral = _connectedPeripherals[0];
             }
             else
             {
-                _selectedPerpiheral = null;
+                SelectedPeripheral = null;
             }
         }
 
