@@ -466,8 +466,8 @@ namespace DortaTor.Common {
 				charCount -= baseLength;
 			}
 
-			// The parsed bytes are not masked to bitLength, so a string wider than the length can
-			// leave bits above Length set.
+			// A string wider than the length loses the bits above Length, as the mask requires.
+			_MaskElements(bv._value, bv._mask);
 			return bv;
 		}
 
@@ -918,8 +918,9 @@ namespace DortaTor.Common {
 			}
 
 			// If the indexes are equal, then we only have to handle the middle byte(s)
-			// Move the bits until the indexes cross
-			while (elemBit > testBit) {
+			// Move the bits until the indexes cross; with an odd length they meet on the middle bit,
+			// which is copied onto itself
+			while (elemBit >= testBit) {
 				// Shift the bits to the opposite destination in one operation
 				dest[elemIdx] |= (Byte) (((source[testIdx] >> testBit) & 0x1) << elemBit);
 				dest[testIdx] |= (Byte) (((source[elemIdx] >> elemBit) & 0x1) << testBit);

@@ -36,8 +36,11 @@ namespace DortaTor.Common {
 			// Entries appear in registry subkey order, not sorted.
 			List<Version> versions = new List<Version>();
 
-			//Generate key for base path
-			RegistryKey rkPrefix = Registry.LocalMachine.OpenSubKey(_KEY_PREFIX);
+			//Generate key for base path; without it no runtime is found
+			using RegistryKey rkPrefix = Registry.LocalMachine.OpenSubKey(_KEY_PREFIX);
+			if (rkPrefix == null) {
+				return versions.ToArray();
+			}
 
 			//Iterate through version subkeys
 			foreach (String sSubKey in rkPrefix.GetSubKeyNames()) {
@@ -48,10 +51,13 @@ namespace DortaTor.Common {
 				}
 				else {
 					//Generate a key for current version subkey
-					RegistryKey rkVer = rkPrefix.OpenSubKey(sSubKey);
+					using RegistryKey rkVer = rkPrefix.OpenSubKey(sSubKey);
 
-					//Check version of key value
-					versions.Add(new Version((String) rkVer.GetValue(_KEY_VERSION)));
+					//Check version of key value; a key without one is no version key
+					Version ver;
+					if (Version.TryParse(rkVer.GetValue(_KEY_VERSION) as String, out ver)) {
+						versions.Add(ver);
+					}
 				}
 			}
 
@@ -93,13 +99,19 @@ namespace DortaTor.Common {
 		/// <param name="servicePack">Service pack version.</param>
 		/// <returns>True if the versions is available; otherwise, false.</returns>
 		private static bool _ContainsVersion(Version version, Int32 servicePack) {
-			//Generate key for base path
-			RegistryKey rkPrefix = Registry.LocalMachine.OpenSubKey(_KEY_PREFIX);
+			//Generate key for base path; without it no runtime is found
+			using RegistryKey rkPrefix = Registry.LocalMachine.OpenSubKey(_KEY_PREFIX);
+			if (rkPrefix == null) {
+				return false;
+			}
 
 			//Iterate through version subkeys
 			foreach (String sSubKey in rkPrefix.GetSubKeyNames()) {
-				//Get version from subkey name
-				Version ver = new Version(sSubKey.TrimStart('v'));
+				//Get version from subkey name; a name such as "v4" or "CDF" is no major.minor version
+				Version ver;
+				if (!Version.TryParse(sSubKey.TrimStart('v'), out ver)) {
+					continue;
+				}
 
 				//Check version first
 				if (ver.Major != version.Major || ver.Minor != version.Minor) {
@@ -108,7 +120,7 @@ namespace DortaTor.Common {
 				}
 
 				//Generate a key for current version subkey
-				RegistryKey rkVer = rkPrefix.OpenSubKey(sSubKey);
+				using RegistryKey rkVer = rkPrefix.OpenSubKey(sSubKey);
 
 				//Check special version
 				if (sSubKey[1] == '1') {
@@ -119,8 +131,11 @@ namespace DortaTor.Common {
 					}
 				}
 				else {
-					//Check version of key value
-					Version verMajMin = new Version((String) rkVer.GetValue(_KEY_VERSION));
+					//Check version of key value; a key without one is passed over
+					Version verMajMin;
+					if (!Version.TryParse(rkVer.GetValue(_KEY_VERSION) as String, out verMajMin)) {
+						continue;
+					}
 					// The first matching subkey decides the result. Later subkeys are not
 					// examined, even when the service pack check fails.
 					if (verMajMin.CompareTo(version) >= 0) {
@@ -144,7 +159,8 @@ namespace DortaTor.Common {
 			// Check indicated
 			if (servicePack > 0) {
 				// Check service pack
-				return (Int32) keyVersion.GetValue(_KEY_SP) >= servicePack;
+				// A key with no service pack value has none
+				return (keyVersion.GetValue(_KEY_SP) as Int32?) >= servicePack;
 			}
 			else {
 				// A requested service pack of 0 or less is always met.

@@ -20,6 +20,8 @@ namespace AD9914.Tests.Library
             Assert.Equal(3, bin.Length);
             Assert.Equal("101", bin.ToString(2));
             Assert.Equal("00000101", BitVector.Parse("101", 2, 8).ToString(2));
+            // A string wider than the length keeps only the bits that fit.
+            Assert.Equal(BitVector.Parse("B", 16), BitVector.Parse("AB", 16, 4));
             Assert.Equal("5", bin.ToString(16));
 
             Assert.Throws<ArgumentException>(() => BitVector.Parse("12", 10));
@@ -92,6 +94,8 @@ namespace AD9914.Tests.Library
             Assert.Equal(1, ((BitVector)true).Length);
             Assert.Equal(new byte[] { 0x34, 0x12 }, new BitVector(16, 0x1234).ToBytes());
             Assert.Equal(0x2C, (int)new BitVector(6, 0x0D).Reverse());
+            Assert.Equal(0x0D, (int)new BitVector(5, 0x16).Reverse());
+            Assert.Equal(0x131, (int)new BitVector(9, 0x119).Reverse());
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 
@@ -69,6 +70,19 @@ namespace AD9914.Tests.Library
             Assert.Equal("Board", read.Name);
             Assert.Equal("Eval board", read.Description);
             Assert.Equal("http://localhost/a%20b", read.ResourceUri.OriginalString);
+
+            // A resource without a URI round-trips too.
+            StringWriter noUriWriter = new StringWriter();
+            serializer.Serialize(noUriWriter, new WebResource { Name = "NoUri" });
+            WebResource noUri = (WebResource)serializer.Deserialize(new StringReader(noUriWriter.ToString()));
+            Assert.Equal("NoUri", noUri.Name);
+            Assert.Null(noUri.ResourceUri);
+
+            // Inside a larger document the reader ends past the resource's element.
+            XmlReader reader = XmlReader.Create(new StringReader("<List><WebResource Name=\"a\"><x/></WebResource><Next/></List>"));
+            reader.ReadToDescendant("WebResource");
+            ((IXmlSerializable)new WebResource()).ReadXml(reader);
+            Assert.Equal("Next", reader.LocalName);
 
             Assert.Null(new WebResource(XElement.Parse("<W Name=\"n\"/>")).ResourceUri);
             Assert.Throws<ArgumentException>(() => new WebResource(XElement.Parse("<W/>")));

@@ -48,12 +48,10 @@ namespace AD9914.Registers
         static MemoryMap()
         {
             Type t = typeof(RegisterMap);
-            using (Stream schemaStream = Assembly.GetAssembly(t).GetManifestResourceStream(t, "RegisterMap.xsd"))
-            {
-                XmlSchema schema = XmlSchema.Read(schemaStream,
-                    delegate(object o, ValidationEventArgs e) { throw e.Exception; });
-                _namespace = schema.TargetNamespace;
-            }
+            using Stream schemaStream = Assembly.GetAssembly(t).GetManifestResourceStream(t, "RegisterMap.xsd");
+            XmlSchema schema = XmlSchema.Read(schemaStream,
+                delegate(object o, ValidationEventArgs e) { throw e.Exception; });
+            _namespace = schema.TargetNamespace;
         }
 
 

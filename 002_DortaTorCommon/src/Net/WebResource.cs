@@ -53,7 +53,8 @@ namespace DortaTor.Common.Net
         static WebResource()
         {
             Type tWebResource = typeof(WebResource);
-            _schema = XmlSchema.Read(tWebResource.Assembly.GetManifestResourceStream(tWebResource, "WebResource.xsd"),
+            using System.IO.Stream schemaStream = tWebResource.Assembly.GetManifestResourceStream(tWebResource, "WebResource.xsd");
+            _schema = XmlSchema.Read(schemaStream,
                            delegate(Object o, ValidationEventArgs e) { throw e.Exception; });
         }
 
@@ -120,27 +121,32 @@ namespace DortaTor.Common.Net
         }
 
         /// <summary>
-        /// Unlike the XElement constructor, a missing ResourceUri attribute reaches the Uri
-        /// constructor with null and throws there.
+        /// As with the XElement constructor, a missing ResourceUri attribute leaves the URI null.
+        /// The reader ends past this element, so the content after it is read next.
         /// </summary>
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
             _name = reader.GetAttribute("Name");
             _description = reader.GetAttribute("Description");
-            _resourceUri = new Uri(reader.GetAttribute("ResourceUri"));
+            string sUri = reader.GetAttribute("ResourceUri");
+            _resourceUri = (sUri != null) ? new Uri(sUri) : null;
+            reader.Skip();
 
             return;
         }
 
         /// <summary>
         /// Writes OriginalString so the URI text round-trips as it was given rather than in
-        /// canonical form.
+        /// canonical form; a null URI writes no ResourceUri attribute.
         /// </summary>
         void IXmlSerializable.WriteXml(XmlWriter writer)
         {
             writer.WriteAttributeString("Name", _name);
             writer.WriteAttributeString("Description", _description);
-            writer.WriteAttributeString("ResourceUri", _resourceUri.OriginalString);
+            if (_resourceUri != null)
+            {
+                writer.WriteAttributeString("ResourceUri", _resourceUri.OriginalString);
+            }
 
             return;
         }

@@ -32,13 +32,13 @@ namespace DortaTor.Common.Xml
 
             if (sTypeAssembly == null)
             {
-                throw new ArgumentNullException(String.Format(@"Error loading type {0}. ""Assembly"" attribute " +
+                throw new ArgumentNullException("Assembly", String.Format(@"Error loading type {0}. ""Assembly"" attribute " +
                                                               "not defined.", sTypeName));
             }
 
             if (sTypeNamespace == null)
             {
-                throw new ArgumentNullException(String.Format(@"Error loading type {0}. ""Namespace"" attribute " +
+                throw new ArgumentNullException("Namespace", String.Format(@"Error loading type {0}. ""Namespace"" attribute " +
                                                               "not defined.", sTypeName));
             }
 
