@@ -43,6 +43,11 @@ namespace AD9914.Tests.Library
             ((Pin)port.GetPin(0)).Direction = PinDirection.Output;
             Assert.Equal(2, events);
             Assert.Equal(0xF1, (int)port.Direction);
+
+            // A shorter vector sets the pins it covers and makes the others inputs.
+            port.Direction = new BitVector(4, 0x3);
+            Assert.Equal(3, events);
+            Assert.Equal(0x03, (int)port.Direction);
         }
 
         [Fact]
@@ -65,6 +70,12 @@ namespace AD9914.Tests.Library
             // A group with any output pin reads as an output group.
             ((Pin)port.GetPin(6)).Direction = PinDirection.Input;
             Assert.Equal(PinDirection.Output, group.Direction);
+
+            // Setting a mixed group reaches every pin; a mixed vector sets each pin to its bit.
+            group.Direction = PinDirection.Output;
+            Assert.Equal(0x60, (int)port.Direction);
+            ((IPinField)group).Direction = new BitVector(2, 0x2);
+            Assert.Equal(0x40, (int)port.Direction);
 
             group.Data = new BitVector(2, 0x3);
             Assert.Equal(0x60, (int)port.Data);

@@ -101,7 +101,7 @@ namespace DortaTor.Hardware.Ports
                     
                     foreach (var _field in this.Fields)
                     {
-                        (_field.Value as IPinField).Direction = value[_field.Key];
+                        (_field.Value as IPinField).Direction = direction[_field.Key];
                     }
                     _changingDirection = false;
                     OnDirectionChanged(new EventArgs());

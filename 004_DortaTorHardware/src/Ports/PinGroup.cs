@@ -102,20 +102,17 @@ namespace DortaTor.Hardware.Ports
             }
             set
             {
-                // Changes are detected on the reduced single direction, not per bit.
-                PinDirection current = (bool)(this as IPinField).Direction ?
-                    PinDirection.Output : PinDirection.Input;
-
-                PinDirection direction = (bool)value ? PinDirection.Output : PinDirection.Input;
-                if (direction != current)
+                // Changes are detected per pin, so each pin takes its own bit.
+                DortaTor.Common.BitVector direction =
+                    new DortaTor.Common.BitVector(this.Length, value);
+                if (!((this as IPinField).Direction.Equals(direction)))
                 {
                     // Suppresses the event from each child pin so that only one group event is
                     // raised.
                     _changingDirection = true;
-                    bool output = (direction == PinDirection.Output);
                     foreach (var _field in this.Fields)
                     {
-                        (_field.Value as IPinField).Direction = output;
+                        (_field.Value as IPinField).Direction = direction[_field.Key];
                     }
                     _changingDirection = false;
                     OnDirectionChanged(new EventArgs());

@@ -52,8 +52,8 @@ namespace DortaTor.Hardware.Ports
             // Retrieve the schema for this class
             Type type = typeof(XPinGroupLoader);
             // Schema read errors are rethrown, which fails type initialization for this class.
-            XmlSchema xmlSchema = XmlSchema.Read(Assembly.GetAssembly(type).GetManifestResourceStream(type,
-                type.Name + ".xsd"), (o, e) => { throw e.Exception; });
+            using System.IO.Stream schemaStream = Assembly.GetAssembly(type).GetManifestResourceStream(type, type.Name + ".xsd");
+            XmlSchema xmlSchema = XmlSchema.Read(schemaStream, (o, e) => { throw e.Exception; });
             _namespace = xmlSchema.TargetNamespace;
         }
 

@@ -65,8 +65,8 @@ namespace DortaTor.Hardware.Protocols.Gpio
             Type type = typeof(XGpioMapper);
             // Any schema read error is rethrown, so a missing or malformed embedded schema fails
             // type initialization for every later use of this class.
-            var xmlSchema = XmlSchema.Read(Assembly.GetAssembly(type).GetManifestResourceStream(type, type.Name +
-                ".xsd"), (o, e) => { throw e.Exception; });
+            using System.IO.Stream schemaStream = Assembly.GetAssembly(type).GetManifestResourceStream(type, type.Name + ".xsd");
+            var xmlSchema = XmlSchema.Read(schemaStream, (o, e) => { throw e.Exception; });
 
             // Grab the target namespace
             _namespace = xmlSchema.TargetNamespace;
