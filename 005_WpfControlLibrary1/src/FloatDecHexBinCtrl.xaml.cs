@@ -103,11 +103,11 @@ namespace WpfControlLibrary1
                     EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble,
                     typeof(RoutedPropertyChangedEventHandler<double>), typeof(FloatDecHexBinCtrl));
 
-            // The handler type says double, but OnDecValueChanged raises
-            // RoutedPropertyChangedEventArgs<uint>, so listeners must handle that argument type.
+            // OnDecValueChanged raises RoutedPropertyChangedEventArgs<uint>, the handler type's
+            // argument.
             DecValueChangedEvent =
                     EventManager.RegisterRoutedEvent("DecValueChanged", RoutingStrategy.Bubble,
-                    typeof(RoutedPropertyChangedEventHandler<double>), typeof(FloatDecHexBinCtrl));
+                    typeof(RoutedPropertyChangedEventHandler<uint>), typeof(FloatDecHexBinCtrl));
         }
 
         /// <summary>
@@ -365,6 +365,8 @@ namespace WpfControlLibrary1
             }
             catch (Exception)
             {
+                // A failure while the guard is raised must not leave later edits ignored.
+                _changing = false;
             }
         }
 
@@ -410,6 +412,8 @@ namespace WpfControlLibrary1
             }
             catch (Exception)
             {
+                // A failure while the guard is raised must not leave later edits ignored.
+                _changing = false;
             }
         }
 

@@ -38,12 +38,12 @@ namespace WpfControlLibrary1.Converters
 
             if (str == string.Empty)
             {
-                // Empty input returns an int zero, while other input returns a ulong.
-                return 0;
+                // Empty input is zero, as a ulong like every other result.
+                return 0UL;
             }
 
             // Keeps only hex digit characters, so "0x1F" becomes "01F". A string with no hex
-            // digits at all makes ulong.Parse throw.
+            // digits at all reads as zero, like empty input.
             Regex filter = new Regex("[0-9a-fA-F]");
 
             for (int i = 0; i < str.Length; i++)
@@ -55,7 +55,7 @@ namespace WpfControlLibrary1.Converters
                 }
             }
 
-            return ulong.Parse(cleanText, NumberStyles.HexNumber);
+            return (cleanText == string.Empty) ? 0UL : ulong.Parse(cleanText, NumberStyles.HexNumber);
         }
     }
 }
