@@ -22,8 +22,8 @@ namespace DortaTor.Dds.Hardware
          : base(new PeripheralFamilyInfo("DDS_EVB", "DDS Evaluation Boards", ""))
       {
          Assembly assembly = Assembly.GetAssembly(typeof(DdsEvalFamily));
-         Stream stream = assembly.GetManifestResourceStream(typeof(DdsEvalFamily), "DdsEvalFamily.xml");
-         XmlReader reader = XmlReader.Create(stream);
+         using Stream stream = assembly.GetManifestResourceStream(typeof(DdsEvalFamily), "DdsEvalFamily.xml");
+         using XmlReader reader = XmlReader.Create(stream);
 
          XElement hardwareFamilyElement = XElement.Load(reader);
 

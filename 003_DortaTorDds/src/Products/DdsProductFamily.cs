@@ -22,8 +22,8 @@ namespace DortaTor.Dds.Products
          Assembly assembly = Assembly.GetAssembly( typeof( DdsProductFamily ) );
          // The resource name is resolved relative to the namespace of DdsProductFamily, so the XML
          // must stay in the same namespace folder as this type.
-         Stream stream = assembly.GetManifestResourceStream( typeof( DdsProductFamily ), "DdsProductFamily.xml" );
-         XmlReader reader = XmlReader.Create( stream );
+         using Stream stream = assembly.GetManifestResourceStream( typeof( DdsProductFamily ), "DdsProductFamily.xml" );
+         using XmlReader reader = XmlReader.Create( stream );
 
          XElement productFamilyElement = XElement.Load( reader );
 
