@@ -259,6 +259,9 @@ namespace AD9914.ViewModels
                 }
             }
         }
+        /// <summary>
+        /// Kept apart from LoadSettings, so the message box types are needed only when a load fails.
+        /// </summary>
         private void _ShowLoadError(Exception e)
         {
             Messages.Messenger.DefaultMessenger.ShowMessageBox(new Messages.MessageBoxParameters(
