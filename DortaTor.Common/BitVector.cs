@@ -273,13 +273,13 @@ namespace DortaTor.Common {
 				}
 
 				// Clone elements and shift them down
-				Byte[] _tmp = _CloneElements(_value);
+				Byte[] shifted = _CloneElements(_value);
 				// Shifting a copy leaves this instance unchanged. Bits above High are left in
-				// _tmp, and the constructor with section.Length masks them off.
-				_ShiftRight(_tmp, section.Low);
+				// shifted, and the constructor with section.Length masks them off.
+				_ShiftRight(shifted, section.Low);
 
 				// New BitVector (shift will fill in extra bits with 0s)
-				return new BitVector(section.Length, _tmp);
+				return new BitVector(section.Length, shifted);
 			}
 			// Bits outside High..Low are kept. Only the positions covered by section.Mask are
 			// replaced.
@@ -301,23 +301,23 @@ namespace DortaTor.Common {
 				}
 				else {
 					// Create a copy of value to safely shift and mask its value
-					Byte[] _tmp = new Byte[section.Mask.Length];	// Mask for setting bits will always be as long as target section
-					// Section.Mask has (High/8)+1 elements, so _tmp covers only as many bytes as
+					Byte[] shifted = new Byte[section.Mask.Length];	// Mask for setting bits will always be as long as target section
+					// Section.Mask has (High/8)+1 elements, so shifted covers only as many bytes as
 					// reach the section top. Value bytes beyond that are cut off here before
 					// shifting.
-					Array.Copy(value._value, _tmp, Math.Min(value._value.Length, _tmp.Length));
+					Array.Copy(value._value, shifted, Math.Min(value._value.Length, shifted.Length));
 
 					// Shift value up, mask shifted bits (since clone opens "holes"),
 					// mask old bits, overlay cloned value bits, and then set our value
-					_ShiftLeft(_tmp, section.Low);
+					_ShiftLeft(shifted, section.Low);
 					// After the left shift, bits below Low are zero-filled and bits above High may
 					// still be set. Masking leaves only the section's positions, so the overlay
 					// below cannot touch neighbouring bits.
-					_MaskElements(_tmp, section.Mask);
+					_MaskElements(shifted, section.Mask);
 					for (int i = 0; i < section.Mask.Length; i++) {
 						// The loop runs to section.Mask.Length, not _value.Length. Bytes above the
 						// section's top element are never read or written.
-						_value[i] = (Byte) ((_value[i] & ~section.Mask[i]) | _tmp[i]);
+						_value[i] = (Byte) ((_value[i] & ~section.Mask[i]) | shifted[i]);
 					}
 				}
 			}
@@ -443,7 +443,7 @@ namespace DortaTor.Common {
 				baseLength = 2;
 			}
 			else if (fromBase == 2) {
-				baseLength = 8;
+				baseLength = _BYTE_BIT_LENGTH;
 			}
 			else {
 				throw new ArgumentException(String.Format("BitVector does not support strings of base {0}. Base must be 2 or 16.", fromBase));
@@ -516,7 +516,7 @@ namespace DortaTor.Common {
 			else if (toBase == 2) {
 				// Binary output has exactly one digit per bit, with no padding to whole bytes.
 				strLength = _bitLength;
-				baseLength = 8;
+				baseLength = _BYTE_BIT_LENGTH;
 			}
 			else {
 				throw new ArgumentException(String.Format("BitVector does not support strings of base {0}. Base must be 2 or 16.", toBase));
@@ -1629,7 +1629,7 @@ namespace DortaTor.Common {
 		/// <exception cref="System.InvalidCastException">The BitVector is too long.</exception>
 		Byte IConvertible.ToByte(IFormatProvider provider) {
 			// Check size
-			if (this._bitLength <= 8) {
+			if (this._bitLength <= _BYTE_BIT_LENGTH) {
 				// Only Length is checked; the byte goes out as is. A one-element vector meets the
 				// mask invariant, so its bits above Length are 0.
 				return _value[0];
@@ -1646,11 +1646,11 @@ namespace DortaTor.Common {
 		Char IConvertible.ToChar(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 16) {
-				Byte[] _value = new Byte[2];
+				Byte[] bytes = new Byte[2];
 				// Elements fill the low bytes little-endian and the upper bytes stay 0. This
 				// matches how BitConverter reads on a little-endian platform.
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToChar(_value, 0);
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToChar(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1683,11 +1683,11 @@ namespace DortaTor.Common {
 		Double IConvertible.ToDouble(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 64) {
-				Byte[] _value = new Byte[8];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
+				Byte[] bytes = new Byte[8];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
 				// The bits are read as a raw IEEE 754 pattern. A vector shorter than 64 bits fills
 				// only the low mantissa bytes.
-				return BitConverter.ToDouble(_value, 0);
+				return BitConverter.ToDouble(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1702,11 +1702,11 @@ namespace DortaTor.Common {
 		Int16 IConvertible.ToInt16(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 16) {
-				Byte[] _value = new Byte[2];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
+				Byte[] bytes = new Byte[2];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
 				// A 16-bit vector with its top bit set comes out negative. Shorter vectors are not
 				// sign-extended.
-				return BitConverter.ToInt16(_value, 0);
+				return BitConverter.ToInt16(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1721,9 +1721,9 @@ namespace DortaTor.Common {
 		Int32 IConvertible.ToInt32(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 32) {
-				Byte[] _value = new Byte[4];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToInt32(_value, 0);
+				Byte[] bytes = new Byte[4];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToInt32(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1738,9 +1738,9 @@ namespace DortaTor.Common {
 		Int64 IConvertible.ToInt64(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 64) {
-				Byte[] _value = new Byte[8];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToInt64(_value, 0);
+				Byte[] bytes = new Byte[8];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToInt64(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1754,7 +1754,7 @@ namespace DortaTor.Common {
 		/// <exception cref="System.InvalidCastException">The BitVector is too long.</exception>
 		SByte IConvertible.ToSByte(IFormatProvider provider) {
 			// Check size
-			if (this._bitLength <= 8) {
+			if (this._bitLength <= _BYTE_BIT_LENGTH) {
 				// unchecked turns values 128..255 into negatives. For example, 0xFF gives -1.
 				return unchecked((SByte) this._value[0]);
 			}
@@ -1771,9 +1771,9 @@ namespace DortaTor.Common {
 		Single IConvertible.ToSingle(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 32) {
-				Byte[] _value = new Byte[4];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToSingle(_value, 0);
+				Byte[] bytes = new Byte[4];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToSingle(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1808,9 +1808,9 @@ namespace DortaTor.Common {
 		UInt16 IConvertible.ToUInt16(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 16) {
-				Byte[] _value = new Byte[2];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToUInt16(_value, 0);
+				Byte[] bytes = new Byte[2];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToUInt16(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1825,9 +1825,9 @@ namespace DortaTor.Common {
 		UInt32 IConvertible.ToUInt32(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 32) {
-				Byte[] _value = new Byte[4];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToUInt32(_value, 0);
+				Byte[] bytes = new Byte[4];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToUInt32(bytes, 0);
 			}
 
 			// ERROR: Mask too long
@@ -1842,9 +1842,9 @@ namespace DortaTor.Common {
 		UInt64 IConvertible.ToUInt64(IFormatProvider provider) {
 			// Check size
 			if (this._bitLength <= 64) {
-				Byte[] _value = new Byte[8];
-				Array.ConstrainedCopy(this._value, 0, _value, 0, this._value.Length);
-				return BitConverter.ToUInt64(_value, 0);
+				Byte[] bytes = new Byte[8];
+				Array.ConstrainedCopy(this._value, 0, bytes, 0, this._value.Length);
+				return BitConverter.ToUInt64(bytes, 0);
 			}
 
 			// ERROR: Mask too long

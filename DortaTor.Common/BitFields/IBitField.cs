@@ -17,5 +17,5 @@ namespace DortaTor.Common.BitFields
         int Length { get; }
 
         #endregion
-}
+    }
 }
