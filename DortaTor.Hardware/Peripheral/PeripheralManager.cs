@@ -110,8 +110,7 @@ namespace DortaTor.Hardware.Peripheral
                     {
                         // Each child element both selects the type and is passed as the
                         // constructor argument.
-                        var x = XActivator.CreateInstance<PeripheralFamily>(e, e);
-                        _families.Add(x);
+                        _families.Add(XActivator.CreateInstance<PeripheralFamily>(e, e));
                     }
                     catch {}
                 }

@@ -93,10 +93,10 @@ namespace DortaTor.Hardware.Ports
             {
                 DortaTor.Common.BitVector direction =
                     new DortaTor.Common.BitVector(this.Length);
-                foreach (var _field in this.Fields)
+                foreach (var pair in this.Fields)
                 {
-                    direction[_field.Key] =
-                        (_field.Value as IPinField).Direction;
+                    direction[pair.Key] =
+                        (pair.Value as IPinField).Direction;
                 }
                 return direction;
             }
@@ -110,9 +110,9 @@ namespace DortaTor.Hardware.Ports
                     // Suppresses the event from each child pin so that only one group event is
                     // raised.
                     _changingDirection = true;
-                    foreach (var _field in this.Fields)
+                    foreach (var pair in this.Fields)
                     {
-                        (_field.Value as IPinField).Direction = direction[_field.Key];
+                        (pair.Value as IPinField).Direction = direction[pair.Key];
                     }
                     _changingDirection = false;
                     OnDirectionChanged(new EventArgs());

@@ -100,7 +100,7 @@ namespace DortaTor.Hardware.Protocols.I2C {
       if (_handler != null) {
         return _handler.GetSpeed();
       }
-      return -55;
+      return (int)ERRORS.ERROR_NO_HANDLE;
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ namespace DortaTor.Hardware.Protocols.I2C {
       if (_handler != null) {
         return _handler.Ping(i2cAddress);
       }
-      return -55;
+      return (int)ERRORS.ERROR_NO_HANDLE;
     }
 
     #endregion Public Methods
