@@ -85,7 +85,7 @@ namespace DortaTor.Dds.Hardware
       #endregion IHardware protocol
       #endregion ______________________________________________________________
 
-      #region Private Mebers ___________________________________________________
+      #region Private Members __________________________________________________
       private int _handle;
       private string _instance;
       private EvalBoardInfo _hardwareInfo;

@@ -3,7 +3,6 @@ using DortaTor.Dds.Hardware.Imports;
 using DortaTor.Hardware.Ports;
 using DortaTor.Hardware.Protocols.Gpio;
 
-using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -46,8 +45,8 @@ namespace DortaTor.Dds.Hardware
          XNamespace ns = "DortaTor/Hardware/Protocols/Gpio/XGpioMapper.xsd";
          // Mappers come from namespace-qualified XGpioMapper elements under the board's PinMappers
          // and refer to the ports built above.
-         PinMapperList.AddRange(new List<IPinMapper>(_evalBoard.HardwareInfo.PinMappersElement.Elements(ns + "XGpioMapper")
-            .Select(e => new XGpioMapper(e, Ports)) as IEnumerable<IPinMapper>));
+         PinMapperList.AddRange(_evalBoard.HardwareInfo.PinMappersElement.Elements(ns + "XGpioMapper")
+            .Select(e => new XGpioMapper(e, Ports)));
       }
       #endregion ______________________________________________________________
 

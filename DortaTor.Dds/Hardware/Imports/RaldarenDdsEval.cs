@@ -53,13 +53,13 @@ namespace DortaTor.Dds.Hardware.Imports
          IntPtr ptr = Marshal.AllocHGlobal( 256 );
 
          int ret = _GetHardwareInstance( handle, ptr );
-         string ret1 = Marshal.PtrToStringAnsi( ptr );
+         string instance = Marshal.PtrToStringAnsi( ptr );
 
          // clean up the memory when appropriate
          Marshal.FreeHGlobal(ptr);
 
          // A nonzero native result yields an empty string, but the buffer has already been read.
-         return ret == 0 ? ret1 : "";
+         return ret == 0 ? instance : "";
       }
 
       public static string GetFirmwareVersion( int handle )
@@ -67,12 +67,12 @@ namespace DortaTor.Dds.Hardware.Imports
          IntPtr ptr = Marshal.AllocHGlobal(256);
 
          _GetFirmwareVersion( handle, ptr );
-         string ret1 = Marshal.PtrToStringAnsi( ptr );
+         string version = Marshal.PtrToStringAnsi( ptr );
 
          // clean up the memory when appropriate
          Marshal.FreeHGlobal( ptr );
 
-         return ret1;
+         return version;
       }
 
       public static bool IsConnected(int handle)
