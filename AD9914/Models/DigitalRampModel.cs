@@ -46,23 +46,23 @@ namespace AD9914.Models {
         public DigitalRampModel(MemoryMap memoryMap, Dictionary<string, PinGroup> pinGroups, ModulusModel modulusModel)
             : base("Digital Ramp Generator", "") {
             // Sweep bit fields.
-            IBitField csFreqFtw = memoryMap.BitGroupDict["sweep_param_word_0"];
+            IBitField freqStartWord = memoryMap.BitGroupDict["sweep_param_word_0"];
             // The three sweep kinds look up the same two register words, so start and end values
             // for frequency, phase and amplitude all write the same hardware bits.
-            IBitField csPhaseAsf = memoryMap.BitGroupDict["sweep_param_word_0"];
-            IBitField csAmpAsf = memoryMap.BitGroupDict["sweep_param_word_0"];
-            IBitField csFreqAsf = memoryMap.BitGroupDict["sweep_param_word_1"];
-            IBitField csPhaseFtw = memoryMap.BitGroupDict["sweep_param_word_1"];
-            IBitField csAmpFtw = memoryMap.BitGroupDict["sweep_param_word_1"];
+            IBitField phaseStartWord = memoryMap.BitGroupDict["sweep_param_word_0"];
+            IBitField ampStartWord = memoryMap.BitGroupDict["sweep_param_word_0"];
+            IBitField freqEndWord = memoryMap.BitGroupDict["sweep_param_word_1"];
+            IBitField phaseEndWord = memoryMap.BitGroupDict["sweep_param_word_1"];
+            IBitField ampEndWord = memoryMap.BitGroupDict["sweep_param_word_1"];
 
             // Each sweep gets its own SelectableBitField wrapper over the shared word;
             // _SetSweepSelect marks only the active sweep's wrappers as selected.
-            IBitField sweepFreqStart = new SelectableBitField("Sweep Frequency 0", "", csFreqFtw);
-            IBitField sweepPhaseStart = new SelectableBitField("Sweep Phase 0", "", csPhaseAsf);
-            IBitField sweepAmpStart = new SelectableBitField("Sweep Amplitude 0", "", csAmpAsf);
-            IBitField sweepFreqEnd = new SelectableBitField("Sweep Frequency 1", "", csFreqAsf);
-            IBitField sweepPhaseEnd = new SelectableBitField("Sweep Phase 1", "", csPhaseFtw);
-            IBitField sweepAmpEnd = new SelectableBitField("Sweep Amplitude 1", "", csAmpFtw);
+            IBitField sweepFreqStart = new SelectableBitField("Sweep Frequency 0", "", freqStartWord);
+            IBitField sweepPhaseStart = new SelectableBitField("Sweep Phase 0", "", phaseStartWord);
+            IBitField sweepAmpStart = new SelectableBitField("Sweep Amplitude 0", "", ampStartWord);
+            IBitField sweepFreqEnd = new SelectableBitField("Sweep Frequency 1", "", freqEndWord);
+            IBitField sweepPhaseEnd = new SelectableBitField("Sweep Phase 1", "", phaseEndWord);
+            IBitField sweepAmpEnd = new SelectableBitField("Sweep Amplitude 1", "", ampEndWord);
 
             // Shared bit field
             IBitField risingDeltaWord = memoryMap.BitGroupDict["rising_delta_word"];
@@ -147,7 +147,7 @@ namespace AD9914.Models {
             // Set before DrgMode, while no sweep is selected, so _SetSweepSelect in this setter
             // does nothing here; the DrgMode assignment below then selects the frequency sweep
             // using this value.
-            IsDrgAllowed = (ModulusModel.IsEnabled) ? false : true;
+            IsDrgAllowed = !ModulusModel.IsEnabled;
             // Writes the mode bit, which raises DrgModeChanged during construction, before any
             // outside handler can be attached.
             DrgMode = (int)RampMode.FREQUENCY;
@@ -370,10 +370,10 @@ namespace AD9914.Models {
             set {
                 _systemClockModel = value;
 
-                ((FrequencyModel)(object)_sweepFreq.SweepBegin).SystemClockModel = value;
-                ((FrequencyModel)(object)_sweepFreq.SweepEnd).SystemClockModel = value;
-                ((FrequencyModel)(object)_sweepFreq.RisingStepSize).SystemClockModel = value;
-                ((FrequencyModel)(object)_sweepFreq.FallingStepSize).SystemClockModel = value;
+                ((FrequencyModel)_sweepFreq.SweepBegin).SystemClockModel = value;
+                ((FrequencyModel)_sweepFreq.SweepEnd).SystemClockModel = value;
+                ((FrequencyModel)_sweepFreq.RisingStepSize).SystemClockModel = value;
+                ((FrequencyModel)_sweepFreq.FallingStepSize).SystemClockModel = value;
                 _risingStepInterval.SystemClockModel = value;
                 _fallingStepInterval.SystemClockModel = value;
                 _freqJumpBegin.SystemClockModel = value;
@@ -407,10 +407,10 @@ namespace AD9914.Models {
         /// builds them.
         /// </summary>
         private void _SetSweepSelect(SweepModel sweepModel, bool isSelected) {
-            ((object)sweepModel.SweepBegin.BitField as SelectableBitField).IsSelected = isSelected;
-            ((object)sweepModel.SweepEnd.BitField as SelectableBitField).IsSelected = isSelected;
-            ((object)sweepModel.RisingStepSize.BitField as SelectableBitField).IsSelected = isSelected;
-            ((object)sweepModel.FallingStepSize.BitField as SelectableBitField).IsSelected = isSelected;
+            (sweepModel.SweepBegin.BitField as SelectableBitField).IsSelected = isSelected;
+            (sweepModel.SweepEnd.BitField as SelectableBitField).IsSelected = isSelected;
+            (sweepModel.RisingStepSize.BitField as SelectableBitField).IsSelected = isSelected;
+            (sweepModel.FallingStepSize.BitField as SelectableBitField).IsSelected = isSelected;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace AD9914.Models
       // this name, so construction fails rather than leaving a null field.
       _isSyncOutEnabled = memoryMap.BitGroupDict["sync_out_enable"];
       _isMcsOneTimeShotEnabled = memoryMap.BitGroupDict["mcs_ot_shot_enable"];
-      _multChipSync = memoryMap.BitGroupDict["multi_chip_sync"];
+      _multiChipSync = memoryMap.BitGroupDict["multi_chip_sync"];
       _syncInDelaySel = memoryMap.BitGroupDict["sync_in_delay_sel"];
       _syncOutDelaySel = memoryMap.BitGroupDict["sync_out_delay_sel"];
       // Notifications come from the field's DataChanged event, so a change from any source, not
@@ -29,7 +29,7 @@ namespace AD9914.Models
       // exactly.
       _isSyncOutEnabled.DataChanged += (o, e) => NotifyPropertyChanged("IsSyncOutEnabled");
       _isMcsOneTimeShotEnabled.DataChanged += (o, e) => NotifyPropertyChanged("IsMcsOneTimeShotEnabled");
-      _multChipSync.DataChanged += (o, e) => NotifyPropertyChanged("MultiChipSync");
+      _multiChipSync.DataChanged += (o, e) => NotifyPropertyChanged("MultiChipSync");
       _syncInDelaySel.DataChanged += (o, e) => NotifyPropertyChanged("SyncInDelaySel");
       _syncOutDelaySel.DataChanged += (o, e) => NotifyPropertyChanged("SyncOutDelaySel");
       // These are the choices offered for each delay selector.
@@ -41,14 +41,14 @@ namespace AD9914.Models
     public bool IsSyncOutEnabled
     {
       get { return (bool)_isSyncOutEnabled.Data; }
-      set { _isSyncOutEnabled.Data = (BitVector)value; }
+      set { _isSyncOutEnabled.Data = value; }
     }
 
     [XmlAttribute()]
     public bool IsMcsOneTimeShotEnabled
     {
       get { return (bool)_isMcsOneTimeShotEnabled.Data; }
-      set { _isMcsOneTimeShotEnabled.Data = (BitVector)value; }
+      set { _isMcsOneTimeShotEnabled.Data = value; }
     }
 
     /// <summary>
@@ -57,14 +57,14 @@ namespace AD9914.Models
     /// </summary>
     public bool MultiChipSync
     {
-      get { return (bool)_multChipSync.Data; }
-      set { _multChipSync.Data = (BitVector)value; }
+      get { return (bool)_multiChipSync.Data; }
+      set { _multiChipSync.Data = value; }
     }
 
     public int SyncInDelaySel
     {
       get { return (int)_syncInDelaySel.Data; }
-      set { _syncInDelaySel.Data = (BitVector)value; }
+      set { _syncInDelaySel.Data = value; }
     }
 
     public IEnumerable<int> SyncInDelaySelValues { get; private set; }
@@ -72,14 +72,14 @@ namespace AD9914.Models
     public int SyncOutDelaySel
     {
       get { return (int)_syncOutDelaySel.Data; }
-      set { _syncOutDelaySel.Data = (BitVector)value; }
+      set { _syncOutDelaySel.Data = value; }
     }
 
     public IEnumerable<int> SyncOutDelaySelValues { get; private set; }
 
     private IBitField _isSyncOutEnabled;
     private IBitField _isMcsOneTimeShotEnabled;
-    private IBitField _multChipSync;
+    private IBitField _multiChipSync;
     private IBitField _syncInDelaySel;
     private IBitField _syncOutDelaySel;
   }

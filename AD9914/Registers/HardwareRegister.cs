@@ -17,8 +17,8 @@ namespace AD9914.Registers
         public HardwareRegister(CompositeRegister wrappedRegister)
         {
             this.WrappedRegister = wrappedRegister;
-            this.WrappedRegister.DataChanged += this._WrappedRegiser_DataChanged;
-            this.WrappedRegister.DataAsserted += this._WrappedRegiser_DataAsserted;
+            this.WrappedRegister.DataChanged += this._WrappedRegister_DataChanged;
+            this.WrappedRegister.DataAsserted += this._WrappedRegister_DataAsserted;
             // A fresh copy, so later edits to the wrapped register do not show up here until an
             // assert.
             _data = new BitVector(wrappedRegister.Data);
@@ -63,7 +63,7 @@ namespace AD9914.Registers
         #endregion // events
 
         #region event handlers ...
-        private void _WrappedRegiser_DataChanged(object sender, EventArgs e)
+        private void _WrappedRegister_DataChanged(object sender, EventArgs e)
         {
             this.OnWrappedDataChanged(e);
         }
@@ -72,7 +72,7 @@ namespace AD9914.Registers
         /// Only asserts, not plain data changes, pull the wrapped value across; changes are just
         /// forwarded through WrappedDataChanged.
         /// </summary>
-        private void _WrappedRegiser_DataAsserted(object sender, EventArgs e)
+        private void _WrappedRegister_DataAsserted(object sender, EventArgs e)
         {
             if (this.ChangeDataOnAssert)
                 this.Data = WrappedRegister.Data;
@@ -132,7 +132,7 @@ namespace AD9914.Registers
         public event EventHandler DataAsserted;
         public event EventHandler DataChanged;
         #endregion //event (ReSharper) pattern
-        #endregion // IRegisterMap Members
+        #endregion // IRegister Members
 
         #region IDisplayInfo implementation ...
         public string Name { get { return WrappedRegister.Name; } }

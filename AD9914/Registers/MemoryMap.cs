@@ -113,8 +113,8 @@ namespace AD9914.Registers
 
                         // Gives the upper index passed to the default-data slice; with High 3, Low
                         // 0 and Offset 4 it is 7, the bit range 7..4.
-                        int lengthToCopy = groupHigh - groupLow + regStartBit;
-                        bitField = new SimpleBitField(bitGroup.Name, bitGroup.Description, defaultData[lengthToCopy, regStartBit]);
+                        int regEndBit = groupHigh - groupLow + regStartBit;
+                        bitField = new SimpleBitField(bitGroup.Name, bitGroup.Description, defaultData[regEndBit, regStartBit]);
                         // The same field object is shared by the bit group and the register, so a
                         // change through either is seen by both.
                         bitGroup.AddFullField(groupLow, bitField);
@@ -126,8 +126,8 @@ namespace AD9914.Registers
                         // attached only to the register.
                         int high = XAttributeReader.ReadAttribute(bitGroupRefElement, "High", Convert.ToInt32, 0);
                         int low = 0;
-                        int length = high - low + regStartBit;
-                        bitField = new SimpleBitField("Open", "", defaultData[length, regStartBit]);
+                        int regEndBit = high - low + regStartBit;
+                        bitField = new SimpleBitField("Open", "", defaultData[regEndBit, regStartBit]);
                         reg.AddFullField(regStartBit, bitField);
                     }
                 }

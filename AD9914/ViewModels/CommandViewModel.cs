@@ -27,18 +27,18 @@ namespace AD9914.ViewModels
             MenuText = menuText;
             if (!string.IsNullOrEmpty(imageUri))
             {
-                Uri imageuri;
+                Uri uri;
                 if (imageUri.Contains("pack://"))
                 {
-                    imageuri = new Uri(imageUri);
+                    uri = new Uri(imageUri);
                 }
                 else
                 {
-                    imageuri = new Uri(imageUri, UriKind.Relative);
+                    uri = new Uri(imageUri, UriKind.Relative);
                 }
                 // Throws if the resource cannot be found, because GetResourceStream returns null
                 // for a missing resource.
-                ImageSource = BitmapFrame.Create(Application.GetResourceStream(imageuri).Stream);
+                ImageSource = BitmapFrame.Create(Application.GetResourceStream(uri).Stream);
             }
         }
 

@@ -11,7 +11,7 @@ namespace AD9914.ViewModels
     public class PeripheralManagerViewModel : ToolWindowViewModel
     {
         private PeripheralManager _manager;
-        private PeripheralViewModel _selectedPerpiheral;
+        private PeripheralViewModel _selectedPeripheral;
         private IPeripheralHardware _selectedHardware;
 
         private ObservableCollection<PeripheralViewModel> _connectedPeripherals;
@@ -23,7 +23,7 @@ namespace AD9914.ViewModels
         {
             _manager = manager;
             _connectedPeripherals = new ObservableCollection<PeripheralViewModel>();
-            _selectedPerpiheral = null;
+            _selectedPeripheral = null;
             _selectedHardware = null;
 
             ShowApply = false;
@@ -48,10 +48,10 @@ namespace AD9914.ViewModels
 
         public PeripheralViewModel SelectedPeripheral
         {
-            get { return _selectedPerpiheral; }
+            get { return _selectedPeripheral; }
             set
             {
-                _selectedPerpiheral = value;
+                _selectedPeripheral = value;
                 NotifyPropertyChanged("SelectedPeripheral");
             }
         }
@@ -90,9 +90,9 @@ namespace AD9914.ViewModels
         /// </summary>
         protected override void OnValidatingProperties(CancelEventArgs e)
         {
-            if (_selectedPerpiheral != null)
+            if (_selectedPeripheral != null)
             {
-                _selectedHardware = _selectedPerpiheral.Hardware;
+                _selectedHardware = _selectedPeripheral.Hardware;
             }
             else
             {

@@ -129,7 +129,7 @@ namespace AD9914.ViewModels
 
             this.OnValidatingProperties(e);
 
-            bool flag = (e.Cancel == false);
+            bool isValid = (e.Cancel == false);
 
             if (e.Cancel == false)
             {
@@ -138,7 +138,7 @@ namespace AD9914.ViewModels
                 this.HasPropertyChanged = false;
             }
 
-            return flag;
+            return isValid;
         }
 
         /// <summary>
