@@ -30,9 +30,9 @@ namespace AD9914.Models
             _dacClockFFBias.DataChanged += (o, e) => this.NotifyPropertyChanged("DacClockFFBias");
 
             // Each bias field accepts four settings, 0 to 3, which suggests a two-bit field.
-            this.RmxFFBiasValues = new int[] { 0, 1, 2, 0x3 };
-            this.McsFFBiasValues = new int[] { 0, 1, 2, 0x3 };
-            this.DacClockFFBiasValues = new int[] { 0, 1, 2, 0x3 };
+            this.RmxFFBiasValues = new int[] { 0, 1, 2, 3 };
+            this.McsFFBiasValues = new int[] { 0, 1, 2, 3 };
+            this.DacClockFFBiasValues = new int[] { 0, 1, 2, 3 };
         }
 
         public int RmxFFBias

@@ -38,7 +38,7 @@ namespace AD9914.Models
             _decBandgapTrim.DataChanged += (o, e) => this.NotifyPropertyChanged("DecBandgapTrim");
 
             // Eight trim settings, 0 to 7, consistent with a three-bit field.
-            this.DecBandgapTrimValues = new int[] { 0, 1, 2, 3, 4, 5, 6, 0x7 };
+            this.DecBandgapTrimValues = new int[] { 0, 1, 2, 3, 4, 5, 6, 7 };
         }
 
         public bool FreeRunDivPowDown

@@ -302,7 +302,7 @@ namespace AD9914.Models
             ulong modStep = (ulong)this.ModStep.BitField.Data;
            
             _n = modLimit;
-            _m = (ulong)Math.Round((double)ftw * (double)_n / (double)_BIT_SCALE, MidpointRounding.AwayFromZero);
+            _m = (ulong)Math.Round((double)ftw * _n / _BIT_SCALE, MidpointRounding.AwayFromZero);
 
             this._NotifyMChanged();
             this._NotifyNChanged();

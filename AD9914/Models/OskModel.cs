@@ -32,14 +32,14 @@ namespace AD9914.Models
     public bool IsOskEnabled
     {
       get { return (bool)_isOskEnabled.Data; }
-      set { _isOskEnabled.Data = (BitVector)value; }
+      set { _isOskEnabled.Data = value; }
     }
 
     [XmlAttribute()]
     public bool IsExternalOskEnabled
     {
       get { return (bool)_isExternalOskEnabled.Data; }
-      set { _isExternalOskEnabled.Data = (BitVector)value; }
+      set { _isExternalOskEnabled.Data = value; }
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ namespace AD9914.Models
     public bool IsExternalOskPinActivated
     {
       get { return (bool)_isExternalOskPinActivated.Data; }
-      set { _isExternalOskPinActivated.Data = (BitVector)value; }
+      set { _isExternalOskPinActivated.Data = value; }
     }
 
     private IBitField _isOskEnabled;

@@ -31,28 +31,28 @@ namespace AD9914.Models
     public bool IsSyncClkInverted
     {
       get { return (bool)_isSyncClkInverted.Data; }
-      set { _isSyncClkInverted.Data = (BitVector)value; }
+      set { _isSyncClkInverted.Data = value; }
     }
 
     [XmlAttribute()]
     public bool IsSyncclkEnabled
     {
       get { return (bool)_isSyncClkEnabled.Data; }
-      set { _isSyncClkEnabled.Data = (BitVector)value; }
+      set { _isSyncClkEnabled.Data = value; }
     }
 
     [XmlAttribute()]
     public bool IsDataPortModeEnabled
     {
       get { return (bool)_isDataPortModeEnabled.Data; }
-      set { _isDataPortModeEnabled.Data = (BitVector)value; }
+      set { _isDataPortModeEnabled.Data = value; }
     }
 
     [XmlAttribute()]
     public bool UseRelieveDataPortIOSync
     {
       get { return (bool)_useRelieveDataPortIOSync.Data; }
-      set { _useRelieveDataPortIOSync.Data = (BitVector)value; }
+      set { _useRelieveDataPortIOSync.Data = value; }
     }
 
     private IBitField _isSyncClkInverted;
